@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class TargetExit : MonoBehaviour
+{
+	void Start()
+	{
+	
+	}
+	
+	void Update()
+	{
+	
+	}
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class TargetEnter : MonoBehaviour
+{
+	void Start()
+	{
+	
+	}
+	
+	void Update()
+	{
+	
+	}
+}
