@@ -126,7 +126,7 @@ public abstract class VariableNode {
 				}
 				
 				if (first == '\"') {
-					inQuotes = true;
+					inQuotes = strBuilder.Length == 1;
 				}
 				
 				

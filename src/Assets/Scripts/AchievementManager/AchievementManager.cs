@@ -71,8 +71,13 @@ public class AchievmentManager : Manager {
 	}
 
 	bool UnlockAchievement(Achievement ach) {
+		ach.Achieved = "true";
+		Memory.SetString(ach.condition.variable + "_achieved", ach.Achieved);
 		return true;
 	}
 
-	void UpdateStat(Achievement ach) {}
+	void UpdateStat(Achievement ach) {
+		ach.Stats = ach.LastValue;
+		Memory.SetString(ach.condition.variable + "_stats", ach.Stats);
+	}
 }

@@ -480,7 +480,7 @@ public static class Memory {
 	}
 	
 	public static bool HasSave(string saveFileString) {
-		string toSave = Application.persistentDataPath+"/Saves\\" + saveFileString + ".rom";
+		string toSave = Application.persistentDataPath+"/Saves/" + saveFileString + ".rom";
 		return File.Exists(toSave);
 	}
 	
@@ -489,7 +489,7 @@ public static class Memory {
 		if (!Directory.Exists(Application.persistentDataPath+"/Saves")) {
 			Directory.CreateDirectory(Application.persistentDataPath+"/Saves");
 		}
-		string toSave = Application.persistentDataPath+"/Saves\\"+ saveFileString + ".rom";
+		string toSave = Application.persistentDataPath+"/Saves/"+ saveFileString + ".rom";
 		if (File.Exists(toSave)) {
 			File.Delete(toSave);
 		}
