@@ -1,5 +1,6 @@
 using UnityEngine;
 
+[RequireComponent(typeof(AudioSource))]
 public class AudioManager : Manager {
 	private static AudioManager instance;
 	public static AudioManager Instance {
@@ -9,6 +10,17 @@ public class AudioManager : Manager {
 
 	public float musicVolume = 1;
 	public float sfxVolume = 1;
+	public AudioClip[] clips = new AudioClip[0];
 
 	protected override void Init() {}
+
+	public void PlaySound(string name, float volume = 1, params bool[] options) {
+		foreach (AudioClip clip in clips) {
+			if (clip.name == name) {
+				GetComponent<AudioSource>().PlayOneShot(clip, volume * sfxVolume);
+				return;
+			}
+		}
+		Debug.LogWarning("No sound named " + name);
+	}
 }
