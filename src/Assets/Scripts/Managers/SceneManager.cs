@@ -56,6 +56,15 @@ public class SceneManager : Manager {
 		return objects;
 	}
 
+	// the map set becomes current and every conditional object of the set is checked
+	public void LoadMap() {
+		Memory.SetString("currentSet", "map");
+		Memory.ClearSceneLocals();
+		foreach (SetOnConditional conditional in rootObject.GetComponentsInChildren<SetOnConditional>(true)) {
+			conditional.Check();
+		}
+	}
+
 	public void LoadDialog(string file, string node, Action callback, params bool[] options) {
 		DialogManager.getInstance().LoadDialog(file, node, callback);
 	}

@@ -111,8 +111,8 @@ public class DoorWidget : MonoBehaviour
 
 		while (time < animTime) {
 			time += Time.deltaTime;
-			upper.transform.localPosition = (Vector3.Lerp(sourceUpper, targetUpper, time / animTime)).SnapToInt();
-			lower.transform.localPosition = (Vector3.Lerp(sourceLower, targetLower, time / animTime)).SnapToInt();
+			upper.transform.localPosition = Utils.SnapToInt(Vector3.Lerp(sourceUpper, targetUpper, time / animTime));
+			lower.transform.localPosition = Utils.SnapToInt(Vector3.Lerp(sourceLower, targetLower, time / animTime));
 			yield return new WaitForEndOfFrame();
 		}
 		upper.transform.localPosition = targetUpper;
