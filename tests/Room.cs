@@ -11,6 +11,7 @@ public abstract class Room : SceneTest {
 	protected readonly List<string> done = new List<string>();
 
 	protected Room() {
+		Host.MoveMouse(new Vector2(-100, -100));
 		new GameObject("Main Camera").AddComponent<Camera>();
 		GameObject managers = new GameObject("Managers");
 		scene = managers.AddComponent<SceneManager>();

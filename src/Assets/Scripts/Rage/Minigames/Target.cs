@@ -75,6 +75,7 @@ public class Target : MonoBehaviour
 	{		
 		if (currBehavior.returnToLast)
 		{
+			lastBehavior.hp = hitpoints;
 			if (!lastBehavior.resumeOnHit)
 				lastBehavior.Setup();
 			else
