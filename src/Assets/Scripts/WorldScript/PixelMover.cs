@@ -5,7 +5,7 @@ using System.Collections.Generic;
 // moves its object through the queued points, each over its time, on whole pixels
 public class PixelMover : MonoBehaviour {
 	[Serializable]
-	public class MovePoint {
+	public struct MovePoint {
 		public bool relative;
 		public Vector2 point;
 		public float time;
