@@ -183,6 +183,31 @@ public class RageTests : Room {
 	}
 
 	[Fact]
+	public void AHitPausesTheMoveUntilTheTargetRecovers() {
+		Target duck = AddTarget("duck", "center", 2);
+		AddTarget("goose", "right", 1);
+		TargetMove move = duck.gameObject.AddComponent<TargetMove>();
+		move.vertical = false;
+		move.speed = 1;
+		move.resumeOnHit = true;
+		move.behaviors = new List<TargetBehavior.BehaviorSwitch> { new TargetBehavior.BehaviorSwitch { behavior = duck.startingBehavior } };
+		move.hitBehavior = duck.gameObject.AddComponent<TargetHit>();
+		((TargetHit)move.hitBehavior).hit = Anims("flinch");
+		move.hitBehavior.returnToLast = true;
+		duck.startingBehavior = move;
+		Play();
+
+		Host.Frames(15);
+		Press(KeyCode.Return);
+		float x = duck.transform.position.x;
+		Assert.True(x < 100 && x > 60);
+		Host.Frames(20);
+		Assert.Equal(x, duck.transform.position.x);
+		Host.Frames(60);
+		Assert.Equal(60, duck.transform.position.x);
+	}
+
+	[Fact]
 	public void TargetsInCoverAreNeitherHitNorFire() {
 		Target duck = AddTarget("duck", "center", 1);
 		duck.gameObject.AddComponent<CursorCollider>().Colliders.Add(duck.gameObject.AddComponent<BoxCollider2D>());
