@@ -155,14 +155,20 @@ public class RageTests : Room {
 		return shoot;
 	}
 
-	[Fact]
-	public void TargetsMoveToAFreeCellThenShoot() {
-		Target duck = AddTarget("duck", "center", 1);
+	// the duck moves sideways, to the left as the goose holds the right cell, then goes on to next
+	TargetMove Mover(Target duck, float speed, TargetBehavior next) {
 		AddTarget("goose", "right", 1);
 		TargetMove move = duck.gameObject.AddComponent<TargetMove>();
 		move.vertical = false;
-		move.speed = 2;
-		move.behaviors = new List<TargetBehavior.BehaviorSwitch> { new TargetBehavior.BehaviorSwitch { behavior = Shooter(duck, 0.2f) } };
+		move.speed = speed;
+		move.behaviors = new List<TargetBehavior.BehaviorSwitch> { new TargetBehavior.BehaviorSwitch { behavior = next } };
+		return move;
+	}
+
+	[Fact]
+	public void TargetsMoveToAFreeCellThenShoot() {
+		Target duck = AddTarget("duck", "center", 1);
+		TargetMove move = Mover(duck, 2, Shooter(duck, 0.2f));
 		duck.startingBehavior.behaviors = new List<TargetBehavior.BehaviorSwitch> { new TargetBehavior.BehaviorSwitch { behavior = move } };
 		duck.startingBehavior.maxTimeForBehavior = duck.startingBehavior.minTimeForBehavior = 0.1f;
 		ZapWidget zap = Play();
@@ -185,12 +191,8 @@ public class RageTests : Room {
 	[Fact]
 	public void AHitPausesTheMoveUntilTheTargetRecovers() {
 		Target duck = AddTarget("duck", "center", 2);
-		AddTarget("goose", "right", 1);
-		TargetMove move = duck.gameObject.AddComponent<TargetMove>();
-		move.vertical = false;
-		move.speed = 1;
+		TargetMove move = Mover(duck, 1, duck.startingBehavior);
 		move.resumeOnHit = true;
-		move.behaviors = new List<TargetBehavior.BehaviorSwitch> { new TargetBehavior.BehaviorSwitch { behavior = duck.startingBehavior } };
 		move.hitBehavior = duck.gameObject.AddComponent<TargetHit>();
 		((TargetHit)move.hitBehavior).hit = Anims("flinch");
 		move.hitBehavior.returnToLast = true;
