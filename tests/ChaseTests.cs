@@ -149,6 +149,8 @@ public class ChaseTests : Room {
 		Assert.False(chase.indicators[1].gameObject.activeSelf);
 		Host.Frame();
 		Dismiss("Good.");
+		Press(KeyCode.Return);
+		Assert.True(lights["E"].IsOpen("S") && chase.indicators[0].gameObject.activeSelf);
 		Press(KeyCode.Escape);
 		Host.Frames(10);
 		Assert.Equal(new Vector3(100, 100, -2), Taxi);

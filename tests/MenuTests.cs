@@ -51,6 +51,8 @@ public class MenuTests : Room {
 		SetTag arrow = Tag("arrowUp", 390, 100);
 		arrow.overrideTrigger = () => done.Add("scroll");
 		gui.navigation.up = arrow;
+		gui.navigation.left = Tag("arrowLeft", 10, 100, "scroll");
+		gui.navigation.left.gameObject.SetActive(false);
 		door.manualMenu.left = new[] { shelf };
 		lamp.manualMenu.up = new SetTag[] { null };
 		lamp.manualMenu.noLinkIfBlank = true;
@@ -90,6 +92,11 @@ public class MenuTests : Room {
 		Host.MoveMouse(new Vector2(600, 100));
 		Host.Frame();
 		Assert.Null(menu.Selected);
+		Press(KeyCode.Z);
+		Assert.Equal(2, done.Count);
+		gui.navigation.left.gameObject.SetActive(true);
+		Press(KeyCode.Z);
+		Assert.Equal("arrowLeft:scroll", done[2]);
 	}
 
 	[Fact]
@@ -100,6 +107,7 @@ public class MenuTests : Room {
 		SetTag door = Tag("door", 100, 100, "look", "use");
 		door.descriptiveName = "Old door";
 		Tag("arrow", 300, 100, "scroll");
+		Tag("window", 400, 100, "open");
 		menu.useInteractionMenu = true;
 		menu.rollover = true;
 		menu.interactions = new[] { "look", "use", "talk", "item" };
@@ -128,6 +136,17 @@ public class MenuTests : Room {
 		Press(KeyCode.RightArrow);
 		Press(KeyCode.Return);
 		Assert.Equal("arrow:scroll", done[2]);
+
+		menu.interactions = new[] { "look", "use", "talk" };
+		Press(KeyCode.RightArrow);
+		Press(KeyCode.Return);
+		Host.Frame();
+		Assert.Empty(menu.interactionMenu.choices);
+		Press(KeyCode.RightArrow);
+		Press(KeyCode.Return);
+		Press(KeyCode.Escape);
+		Assert.Same(menu, MenuManager.ActiveMenu());
+		Assert.Equal(3, done.Count);
 	}
 
 	[Fact]

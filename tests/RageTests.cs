@@ -132,7 +132,9 @@ public class RageTests : Room {
 		duck.startingBehavior.invulnerable = true;
 		Press(KeyCode.Return);
 		Assert.Equal(1, duck.hitpoints);
-		Host.Frames(40);
+		Host.Frames(10);
+		Assert.Equal("flinch1", duck.sprite.lastAnimation);
+		Host.Frames(30);
 		duck.startingBehavior.invulnerable = false;
 		Press(KeyCode.Return);
 		Assert.Equal("fall", duck.sprite.lastAnimation);
@@ -205,8 +207,16 @@ public class RageTests : Room {
 		Assert.True(x < 100 && x > 60);
 		Host.Frames(20);
 		Assert.Equal(x, duck.transform.position.x);
-		Host.Frames(60);
-		Assert.Equal(60, duck.transform.position.x);
+		Host.Frames(15);
+		float resumedX = duck.transform.position.x;
+		Assert.True(resumedX < x && resumedX > 80);
+
+		// not resumed: the move starts afresh from its cell once the hit is over, and ends
+		move.resumeOnHit = false;
+		Press(KeyCode.Return);
+		Host.Frames(100);
+		Assert.Equal(resumedX + 40, duck.transform.position.x);
+		Assert.Equal("idle0", duck.sprite.lastAnimation);
 	}
 
 	[Fact]
@@ -225,15 +235,17 @@ public class RageTests : Room {
 
 	[Fact]
 	public void HealthShowsTheVariablesAnimation() {
-		AddTarget("duck", "center", 1);
+		Target duck = AddTarget("duck", "center", 1);
 		ZapWidget zap = Play();
 		Memory.SetString("$health", "three");
 		zap.healthVariable = "$health";
 		Host.Frame();
 		Assert.True(zap.health.gameObject.activeSelf);
 		Assert.Equal("three", zap.health.lastAnimation);
-		TargetManager.Instance.Clear();
-		Assert.True(zap == null);
+		TargetManager.Instance.Clear(true);
+		Host.Frame();
+		Assert.True(zap == null && duck == null);
+		Assert.Null(MenuManager.ActiveMenu());
 		Assert.False(TargetManager.Instance.active);
 	}
 }

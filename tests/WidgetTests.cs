@@ -180,5 +180,9 @@ public class WidgetTests : Room {
 		scene.LoadMap();
 		Assert.False(all.gameObject.activeSelf);
 		Assert.True(one.gameObject.activeSelf);
+		Memory.SetString("$n", "5");
+		Memory.SetString("$limit", "6");
+		scene.LoadMap();
+		Assert.False(all.gameObject.activeSelf);
 	}
 }

@@ -47,16 +47,10 @@ namespace UnityEngine {
 		}
 	}
 
+	// nothing here stores a preference, so every key answers empty
 	public static class PlayerPrefs {
-		static readonly Dictionary<string, string> prefs = new Dictionary<string, string>();
-
 		public static string GetString(string key) {
-			string value;
-			return prefs.TryGetValue(key, out value) ? value : string.Empty;
-		}
-
-		public static void SetString(string key, string value) {
-			prefs[key] = value;
+			return string.Empty;
 		}
 	}
 
@@ -210,7 +204,7 @@ namespace UnityEngine {
 			Input.mouseButton = true;
 		}
 
-		// one frame: Start, Update, then the coroutines that are due; pressed keys and clicks last one frame
+		// one frame: Start, Update, the coroutines that are due, then what was destroyed goes; pressed keys and clicks last one frame
 		public static void Frame(float deltaTime = 1 / 60f) {
 			Time.frameCount++;
 			Time.deltaTime = deltaTime;
@@ -235,6 +229,13 @@ namespace UnityEngine {
 					c.Advance();
 				}
 			}
+			while (Engine.doomed.Count > 0) {
+				Object o = Engine.doomed[0];
+				Engine.doomed.RemoveAt(0);
+				if (o) {
+					o.DestroyNow();
+				}
+			}
 			Input.pressed.Clear();
 			Input.mouseButton = false;
 		}
@@ -253,8 +254,9 @@ namespace UnityEngine {
 				}
 			}
 			while (GameObject.all.Count > 0) {
-				Object.Destroy(GameObject.all[0]);
+				GameObject.all[0].DestroyNow();
 			}
+			Engine.doomed.Clear();
 			Resources.prefabs.Clear();
 			Engine.coroutines.Clear();
 		}

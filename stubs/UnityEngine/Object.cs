@@ -39,9 +39,10 @@ namespace UnityEngine {
 			return base.GetHashCode();
 		}
 
+		// as in Unity, the object goes at the end of the frame
 		public static void Destroy(Object o) {
 			if (o) {
-				o.DestroyNow();
+				Engine.doomed.Add(o);
 			}
 		}
 
@@ -342,6 +343,7 @@ namespace UnityEngine {
 	// Not Unity's: how the stand-in sends messages, copies objects and runs frames.
 	static class Engine {
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
+		internal static readonly List<Object> doomed = new List<Object>();
 		static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
 
 		internal static void Send(Component target, string message) {

@@ -20,6 +20,7 @@ public class SetOnConditional : MonoBehaviour {
 		public string value;
 
 		public bool EvaluatesTo() {
+			string value = this.value;
 			if (value.StartsWith("$")) {
 				value = Memory.GetString(value);
 			}

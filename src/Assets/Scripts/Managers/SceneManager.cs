@@ -75,10 +75,10 @@ public class SceneManager : Manager {
 
 	// the trigger buttons scroll the set, as the navigation arrows do
 	public void CheckNavigationForInput(InputEvent inputEvent) {
-		if (inputEvent.HasFlag(InputFlag.RIGHT_TRIGGER_HOLD) && guiObjects.navigation.right != null) {
+		if (inputEvent.HasFlag(InputFlag.RIGHT_TRIGGER_HOLD) && guiObjects.navigation.right != null && guiObjects.navigation.right.gameObject.activeInHierarchy) {
 			guiObjects.navigation.right.Trigger("scroll");
 		}
-		if (inputEvent.HasFlag(InputFlag.LEFT_TRIGGER_HOLD) && guiObjects.navigation.left != null) {
+		if (inputEvent.HasFlag(InputFlag.LEFT_TRIGGER_HOLD) && guiObjects.navigation.left != null && guiObjects.navigation.left.gameObject.activeInHierarchy) {
 			guiObjects.navigation.left.Trigger("scroll");
 		}
 	}

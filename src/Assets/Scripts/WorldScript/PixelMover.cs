@@ -28,6 +28,7 @@ public class PixelMover : MonoBehaviour {
 	public void Clear() {
 		queue.Clear();
 		moving = false;
+		paused = false;
 	}
 
 	void Update() {

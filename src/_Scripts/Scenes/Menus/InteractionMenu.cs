@@ -27,13 +27,13 @@ public class InteractionMenu : Menu {
 	}
 
 	public override void HandleInput(InputEvent inputEvent) {
-		if (inputEvent.HasFlag(InputFlag.LEFT) || inputEvent.HasFlag(InputFlag.UP)) {
+		if (choices.Count > 0 && (inputEvent.HasFlag(InputFlag.LEFT) || inputEvent.HasFlag(InputFlag.UP))) {
 			choice = (choice + choices.Count - 1) % choices.Count;
 		}
-		if (inputEvent.HasFlag(InputFlag.RIGHT) || inputEvent.HasFlag(InputFlag.DOWN)) {
+		if (choices.Count > 0 && (inputEvent.HasFlag(InputFlag.RIGHT) || inputEvent.HasFlag(InputFlag.DOWN))) {
 			choice = (choice + 1) % choices.Count;
 		}
-		if (inputEvent.HasFlag(InputFlag.SELECT)) {
+		if (inputEvent.HasFlag(InputFlag.SELECT) && choices.Count > 0) {
 			onSelect(choices[choice]);
 		}
 		else if (inputEvent.HasFlag(InputFlag.BACK) || inputEvent.HasFlag(InputFlag.BACK_NO_KB)) {

@@ -8,6 +8,7 @@ public class TargetHit : TargetBehavior
 	
     public override void Setup()
     {
+		done = false;
 		Play(hit);
 	}
 	

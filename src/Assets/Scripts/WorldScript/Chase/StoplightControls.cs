@@ -53,7 +53,7 @@ public class StoplightControls : Menu {
 				chosen = direction.Value;
 			}
 		}
-		if (inputEvent.HasFlag(InputFlag.SELECT) && (tutorialDirection == null || chosen == tutorialDirection)) {
+		if (inputEvent.HasFlag(InputFlag.SELECT) && (tutorialDirection == null || (chosen == tutorialDirection && tutorialToggledNode != null))) {
 			light.Toggle(chosen);
 			TintLamps();
 			onToggled(light.name + chosen);
