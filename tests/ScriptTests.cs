@@ -5,7 +5,9 @@ public class ScriptTests : SceneTest {
 		"<<set $x = 2 + 3>><<set $y = 1>><<set $t = \"b\">><<set $s = \"a\" & $t>>x=<<$x>> s=<<$s>> // a note\n" +
 		"<<if $x gt 3 AND $y eq 1>>big<<if $s eq \"ab\">> ab<<else>> other<<endif>><<else>>small<<endif>>\n" +
 		":: Next\n" +
-		"<<if $x lt 3>>low<<else>>high<<endif>>\n";
+		"<<if $x lt 3>>low<<else>>high<<endif>>\n" +
+		":: Either\n" +
+		"<<if $x lt 3 AND $y eq 1 OR $s eq \"ab\">>either<<endif>> <<if $unset gt 0>>some<<else>>none<<endif>>\n";
 
 	[Fact]
 	public void PassagesRunTheirScript() {
@@ -16,6 +18,7 @@ public class ScriptTests : SceneTest {
 		Assert.Equal("\"ab\"", Memory.GetString("$s"));
 		Assert.True(pointer.containsNode("Next"));
 		Assert.Equal("high", pointer.movePointerTo("Next").runLogic());
+		Assert.Equal("either none", pointer.movePointerTo("Either").runLogic());
 	}
 
 	[Fact]

@@ -81,13 +81,13 @@ public class ConditionalScriptNode : ScriptNode {
 		full = full.Trim();
 
 		//parse by and/or
-		string[] splits = full.Split(new string[] {"AND", "OR"}, System.StringSplitOptions.RemoveEmptyEntries);
+		string[] splits = full.Split(new string[] {" AND ", " OR "}, System.StringSplitOptions.RemoveEmptyEntries);
 
 		List<string> blockO = new List<string>();
 		blockO.Add("AND");
-		while (full.Contains("AND") || full.Contains("OR")) {
-			int iAnd = full.IndexOf("AND");
-			int iOr = full.IndexOf("OR");
+		while (full.Contains(" AND ") || full.Contains(" OR ")) {
+			int iAnd = full.IndexOf(" AND ");
+			int iOr = full.IndexOf(" OR ");
 
 			if (iAnd < 0) {
 				iAnd = int.MaxValue;
@@ -98,11 +98,11 @@ public class ConditionalScriptNode : ScriptNode {
 
 			if (iAnd < iOr) {
 				blockO.Add("AND");
-				full = full.Remove(full.IndexOf("AND"), 3);
+				full = full.Remove(full.IndexOf(" AND "), 5);
 			}
 			else {
 				blockO.Add("OR");
-				full = full.Remove(full.IndexOf("OR"), 2);
+				full = full.Remove(full.IndexOf(" OR "), 4);
 			}
 		}
 
@@ -143,8 +143,7 @@ public class ConditionalScriptNode : ScriptNode {
 			prArray.Add(sWord);
 
 			if (prArray.Count < 3) {
-				Debug.LogError("Error in conditional: " + prArray[0]);
-				return;
+				throw new ScriptParseException("Error in conditional: " + prArray[0]);
 			}
 			else {
 				l.Add(prArray[0]);
@@ -207,6 +206,10 @@ public class ConditionalScriptNode : ScriptNode {
 		}
 	}
 
+	private static float toNumber(string value) {
+		return string.IsNullOrEmpty(value) ? 0 : float.Parse(value);
+	}
+
 	//w/ or logic
 	private bool inMain() {
 		bool retval = true;
@@ -227,16 +230,16 @@ public class ConditionalScriptNode : ScriptNode {
 				bThis = (left == right);
 			}
 			else if (operatorC[i] == "gt" || operatorC[i]==">") {
-				bThis = (float.Parse(left) > float.Parse(right));
+				bThis = (toNumber(left) > toNumber(right));
 			}
 			else if (operatorC[i] == "lt" || operatorC[i]=="<") {
-				bThis = (float.Parse(left) < float.Parse(right));
+				bThis = (toNumber(left) < toNumber(right));
 			}
 			else if (operatorC[i] == "gte" || operatorC[i]==">=") {
-				bThis = (float.Parse(left) >= float.Parse(right));
+				bThis = (toNumber(left) >= toNumber(right));
 			}
 			else if (operatorC[i] == "lte" || operatorC[i]=="<=") {
-				bThis = (float.Parse(left) <= float.Parse(right));
+				bThis = (toNumber(left) <= toNumber(right));
 			}
 			else if (operatorC[i] == "neq" || operatorC[i]=="!=") {
 				bThis = (left != right);
@@ -248,7 +251,7 @@ public class ConditionalScriptNode : ScriptNode {
 			switch (blockOperator[i]) {
 				case "AND":
 					retval = retval && bThis;
-					if (!retval && i != 0) {
+					if (!retval && i != 0 && System.Array.IndexOf(blockOperator, "OR", i + 1) < 0) {
 						return retval;
 					}
 					break;

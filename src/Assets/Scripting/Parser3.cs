@@ -101,6 +101,9 @@ public class Parser3 {
 			else if (tp.Item1 == "ENDIF") {
 				NumEndifs++;
 				NestedImbalance--;
+				if (NestedImbalance < 0) {
+					throw new ScriptParseException("Nested If Misbalance");
+				}
 			}
 		}
 		

@@ -207,8 +207,11 @@ public abstract class VariableNode {
 							buildOn.RemoveAt(0);
 						}
 						else {
-							throw new ScriptParseException("Set Variable: A Operator can not start a statment, or can not follow another operator. "
-							                               + text);
+							// a minus that starts a statement or follows an operator begins a negative constant
+							strBuilder = string.Empty + first;
+							buildOn.RemoveAt(0);
+							onThis = WorkingOn.CONSTANT;
+							createString = true;
 						}
 						break;
 					case '+':

@@ -26,6 +26,11 @@ public class Tale {
 		for (int i = 0; i < passageNameArray.Length; i++)
 		{
 			int indexR = passageNameArray[i].IndexOf('\n');
+			if (indexR < 0)
+			{
+				passageNameArray[i] += "\n";
+				indexR = passageNameArray[i].Length - 1;
+			}
 
 			string nodeName = passageNameArray[i].Substring(0, indexR).Trim();
 			string nodeCode = passageNameArray[i].Substring(indexR + 1);
