@@ -170,7 +170,12 @@ public class RageTests : Room {
 	[Fact]
 	public void TargetsMoveToAFreeCellThenShoot() {
 		Target duck = AddTarget("duck", "center", 1);
-		TargetMove move = Mover(duck, 2, Shooter(duck, 0.2f));
+		TargetShoot shoot = Shooter(duck, 0.2f);
+		TargetMove move = Mover(duck, 2, shoot);
+		// resting ends, but its only way on is after a hit
+		TargetBehavior rest = shoot.behaviors[0].behavior;
+		rest.minTimeForBehavior = rest.maxTimeForBehavior = 0.1f;
+		rest.behaviors = new List<TargetBehavior.BehaviorSwitch> { new TargetBehavior.BehaviorSwitch { onlyAfterHit = true, behavior = move } };
 		duck.startingBehavior.behaviors = new List<TargetBehavior.BehaviorSwitch> { new TargetBehavior.BehaviorSwitch { behavior = move } };
 		duck.startingBehavior.maxTimeForBehavior = duck.startingBehavior.minTimeForBehavior = 0.1f;
 		ZapWidget zap = Play();
@@ -188,6 +193,12 @@ public class RageTests : Room {
 		Assert.Equal("ouch", audio.played[audio.played.Count - 1].clip.name);
 		Assert.Equal("hit", zap.cells[3].sprite.GetComponent<RagePixelSprite>().lastAnimation);
 		Assert.Equal("rest", duck.sprite.lastAnimation);
+		Host.Frames(20);
+		Assert.Equal(new Vector3(60, 100, 0), duck.transform.position);
+		Press(KeyCode.LeftArrow);
+		Press(KeyCode.Return);
+		Host.Frames(40);
+		Assert.Equal(new Vector3(100, 100, 0), duck.transform.position);
 	}
 
 	[Fact]

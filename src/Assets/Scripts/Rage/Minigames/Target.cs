@@ -15,6 +15,7 @@ public class Target : MonoBehaviour
 	TargetBehavior lastBehavior;
 	
 	public bool useRectangle = false;
+	bool wasHit = false;
 	
 	void Start()
 	{
@@ -87,7 +88,7 @@ public class Target : MonoBehaviour
 		nextBehaviors = new List<TargetBehavior.BehaviorSwitch>();
 		foreach (TargetBehavior.BehaviorSwitch behavior in currBehavior.behaviors)
 		{
-			if (!behavior.onlyWithoutHit || !behavior.onlyAfterHit)
+			if ((!behavior.onlyWithoutHit || !wasHit) && (!behavior.onlyAfterHit || wasHit))
 			{
 				for (int i=0; i<behavior.priority+1; i++)
 				{
@@ -95,6 +96,8 @@ public class Target : MonoBehaviour
 				}
 			}
 		}
+		if (nextBehaviors.Count == 0)
+			return;
 			
 		TargetBehavior next = (nextBehaviors[(int)(Random.value * 1000) % nextBehaviors.Count].behavior);
 		next.Reset();
@@ -120,6 +123,7 @@ public class Target : MonoBehaviour
 	
 	public void Hit()
 	{
+		wasHit = true;
 		if (!currBehavior.invulnerable)
 			hitpoints--;
 		if (hitpoints <= 0 && currBehavior.deathBehavior != null)

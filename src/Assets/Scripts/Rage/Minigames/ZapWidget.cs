@@ -121,9 +121,9 @@ public class ZapWidget : SetMenu
 						{
 							hlteam.Clear();
 						}
+						float min = float.MaxValue;
 						foreach (SetMenuItem sme in menuItems)
 						{
-							float min = float.MaxValue;							
 							if (sme.item.GetComponent<CursorCollider>() && sme.item.GetComponent<CursorCollider>().HasMouseOver())
 							{
 								if (min > sme.item.transform.localPosition.z)
@@ -317,7 +317,7 @@ public class ZapWidget : SetMenu
 				
 				if (healthVariable == string.Empty)
 				{
-					health.gameObject.transform.localPosition = Vector3.up * 7;
+					charge.gameObject.transform.localPosition = Vector3.up * 7;
 				}
 			}
 			
@@ -386,6 +386,7 @@ public class ZapWidget : SetMenu
 						return;
 					
 					SelectCenter();
+					previous = Selected;
 				}
 				
 				Selected = previous;
