@@ -73,7 +73,7 @@ public class ChaseTests : Room {
 	[Fact]
 	public void EachTurnTwoTogglesThenTheTaxiDrivesOnUntilTrapped() {
 		Host.Frames(60);
-		Assert.Equal(new Vector3(0, 100, -2), Taxi);
+		Assert.Equal(new Vector3(0, 100, 158), Taxi);
 		Assert.Equal("S0", chase.Selected.item.name);
 		Press(KeyCode.UpArrow);
 		Press(KeyCode.Return);
@@ -90,7 +90,7 @@ public class ChaseTests : Room {
 		Toggle("D", KeyCode.RightArrow);
 		Assert.Equal(0, chase.toggleCount);
 		Host.Frames(10);
-		Assert.Equal(new Vector3(-100, 100, -2), Taxi);
+		Assert.Equal(new Vector3(-100, 100, 158), Taxi);
 		Assert.Same(lights["D"], chase.currentLight);
 
 		Toggle("C", KeyCode.LeftArrow, KeyCode.DownArrow);
@@ -107,12 +107,12 @@ public class ChaseTests : Room {
 		Toggle("A", KeyCode.UpArrow, KeyCode.RightArrow);
 		Host.Frames(10);
 		Assert.Equal(new[] { "fail" }, done);
-		Assert.Equal(new Vector3(0, 200, -2), Taxi);
+		Assert.Equal(new Vector3(0, 200, 158), Taxi);
 		Press(KeyCode.Return);
 		Press(KeyCode.Return);
 		Host.Frames(20);
 		Assert.Equal(new[] { "fail", "resume" }, done);
-		Assert.Equal(new Vector3(0, 0, -2), Taxi);
+		Assert.Equal(new Vector3(0, 0, 158), Taxi);
 
 		Toggle("S0", KeyCode.UpArrow, KeyCode.RightArrow);
 		Host.Frames(2);
@@ -134,7 +134,7 @@ public class ChaseTests : Room {
 		chase.playTutorial = true;
 		chase.firstDir = "E";
 		Host.Frames(60);
-		Assert.Equal(new Vector3(100, 0, -2), Taxi);
+		Assert.Equal(new Vector3(100, 0, 158), Taxi);
 		Dismiss("Stop that taxi!");
 		Host.Frames(30);
 		Dismiss("Close the south light.");
@@ -153,7 +153,7 @@ public class ChaseTests : Room {
 		Assert.True(lights["E"].IsOpen("S") && chase.indicators[0].gameObject.activeSelf);
 		Press(KeyCode.Escape);
 		Host.Frames(10);
-		Assert.Equal(new Vector3(100, 100, -2), Taxi);
+		Assert.Equal(new Vector3(100, 100, 158), Taxi);
 		Dismiss("Now catch it.");
 		Host.Frames(2);
 		Assert.True(chase.takeInput);

@@ -16,7 +16,12 @@ public class WidgetTests : Room {
 		door.upper = Sprite(door.gameObject, "upper", 0, 10).gameObject;
 		door.lower = Sprite(door.gameObject, "lower", 0, -10).gameObject;
 		door.shouldClose = true;
+		DoorWidget early = new GameObject("Early").AddComponent<DoorWidget>();
+		early.upper = Sprite(early.gameObject, "upper", 0, 10).gameObject;
+		early.lower = Sprite(early.gameObject, "lower", 0, -10).gameObject;
+		early.Open(true);
 		Host.Frame();
+		Assert.Equal(81, early.upper.transform.localPosition.y);
 
 		door.shouldClose = false;
 		Host.Frames(2, 0.1f);
@@ -59,6 +64,7 @@ public class WidgetTests : Room {
 		widget.transform.position = new Vector3(0, 0, 0);
 		Host.Frame();
 		Assert.Equal(new Vector4(1, 2, 31, 42), sprite.GetComponent<Renderer>().material.GetVector("_clipping"));
+		Assert.True(material == null);
 	}
 
 	[Fact]

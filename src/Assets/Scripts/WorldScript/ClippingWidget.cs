@@ -40,7 +40,9 @@ public class ClippingWidget : MonoBehaviour
             if (childGO.GetComponent<Renderer>() != null) {
                 if (childGO.GetComponent<RagePixelSprite>() != null) {
                     childGO.GetComponent<RagePixelSprite>().useCustomMaterial = true;
-                    childGO.GetComponent<Renderer>().material = GameObject.Instantiate(childGO.GetComponent<Renderer>().material);
+                    Material previous = childGO.GetComponent<Renderer>().material;
+                    childGO.GetComponent<Renderer>().material = GameObject.Instantiate(previous);
+                    Destroy(previous);
                     childGO.GetComponent<Renderer>().material.shader = clipShader;
                     childGO.GetComponent<Renderer>().material.SetVector("_clipping", adjustedClipping);
                 }

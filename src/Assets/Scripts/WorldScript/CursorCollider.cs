@@ -58,6 +58,7 @@ public class CursorCollider : InputHandler
 				if (activeRegion != null) {
 					if (!RectFromCollider(activeRegion).Contains(new Vector2(mousePosition.x, mousePosition.y))) {
 						mouseIsOver = false;
+						return;
 					}
 				}
 

@@ -69,7 +69,9 @@ public class DoorWidget : MonoBehaviour
 
 	void Start()
 	{
-		Setup();
+		if (!setup) {
+			Setup();
+		}
 	}
 
 	void Setup()

@@ -38,7 +38,7 @@ public class PixelMover : MonoBehaviour {
 		if (!moving) {
 			MovePoint next = queue[0];
 			from = transform.position;
-			to = next.relative ? from + (Vector3)next.point : new Vector3(next.point.x, next.point.y, from.z);
+			to = next.relative ? from + (Vector3)next.point : new Vector3(next.point.x, next.point.y, next.zDepth);
 			elapsed = 0;
 			moving = true;
 		}
