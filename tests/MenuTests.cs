@@ -100,6 +100,23 @@ public class MenuTests : Room {
 	}
 
 	[Fact]
+	public void ATextMenuItemHandsEachDirectionBack() {
+		SetTag note = Tag("note", 100, 100, "look");
+		TextMenu text = note.gameObject.AddComponent<TextMenu>();
+		note.manualMenu.down = new[] { Tag("shelf", 150, 0, "look") };
+		menu.BuildSetMenu("look");
+		Host.Frame();
+		Press(KeyCode.RightArrow);
+		Host.Frame();
+		Assert.Same(text, MenuManager.ActiveMenu());
+
+		Press(KeyCode.DownArrow);
+		Host.Frame();
+		Assert.Equal("shelf", menu.Selected.item.name);
+		Assert.Same(menu, MenuManager.ActiveMenu());
+	}
+
+	[Fact]
 	public void InteractionMenuTriggersTheChosenActionOnce() {
 		GameObject prefab = new GameObject("InteractionMenu");
 		Host.RegisterPrefab("Menus/InteractionMenu", prefab);

@@ -694,7 +694,7 @@ public class SetMenu : Menu {
 				selectedText.LinkMenu(this, InputFlag.LEFT);
 				selectedText.LinkMenu(this, InputFlag.RIGHT);
 				selectedText.LinkMenu(this, InputFlag.UP);
-				selectedText.LinkMenu(this, InputFlag.RIGHT);
+				selectedText.LinkMenu(this, InputFlag.DOWN);
 				MenuManager.PushMenuNextFrame(selectedText);
 				Enabled = true;
 				return;
