@@ -49,7 +49,7 @@ public static class Memory {
 		public List<string> activeObjects;
 
 		#region ToString
-		public string ToString() {
+		public override string ToString() {
 			return "Set: " + set + ", Chapter: " + chapter + ", DateTime: " + date.ToString(); 
 		}
 		#endregion
@@ -172,10 +172,14 @@ public static class Memory {
 		StreamReader r = null;
 		if (File.Exists(fileName)){
 			r = new StreamReader(fileName);
-			serializedInput = Sobscure.Decrypt(new StringBuilder(r.ReadToEnd()));
-			serializedInput.Replace("SOBSCURED", string.Empty);
-			Deserialize(callback);
-			r.Close();
+			try {
+				serializedInput = Sobscure.Decrypt(new StringBuilder(r.ReadToEnd()));
+				serializedInput.Replace("SOBSCURED", string.Empty);
+				Deserialize(callback);
+			}
+			finally {
+				r.Close();
+			}
 		}
 	}
 	#endregion
@@ -247,13 +251,13 @@ public static class Memory {
 		}
 		
 		if (key.StartsWith("$achPersist_")) {
-			if (!GetString(ACH_PERSIST).Contains(key)) {
+			if (!(GetString(ACH_PERSIST)+",").Contains(","+key+",")) {
 				if (value == "true") {
 					SetString(ACH_PERSIST, GetString(ACH_PERSIST)+","+key);
 				}
 			}
 			else if (value != "true") {
-				SetString(ACH_PERSIST, GetString(ACH_PERSIST).Replace(","+key, string.Empty));
+				SetString(ACH_PERSIST, (GetString(ACH_PERSIST)+",").Replace(","+key+",", ",").TrimEnd(','));
 			}
 		}
 	}
@@ -281,7 +285,7 @@ public static class Memory {
 			SetString(DIALOG_LOCALS, GetString(DIALOG_LOCALS)+","+key);
 		}
 		
-		if (key.StartsWith("music_") && !GetString(MUSIC_UNLOCKS).Contains(key)) {
+		if (key.StartsWith("music_") && !(GetString(MUSIC_UNLOCKS)+",").Contains(","+key+",")) {
 			SetString(MUSIC_UNLOCKS, GetString(MUSIC_UNLOCKS)+","+key);
 		}
 	}
@@ -429,7 +433,7 @@ public static class Memory {
 
 					save.date = info[i].CreationTime;
 					save.set = annotation[0];
-					save.chapter = annotation[1];
+					save.chapter = annotation.Length > 1 ? annotation[1] : string.Empty;
 
 					if (annotation.Length > 2) {
 						save.activeObjects = new List<string>();
