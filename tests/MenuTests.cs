@@ -100,7 +100,7 @@ public class MenuTests : Room {
 	}
 
 	[Fact]
-	public void ATextMenuItemHandsEachDirectionBack() {
+	public void DownFromATextMenuItemReturnsToTheSetMenu() {
 		SetTag note = Tag("note", 100, 100, "look");
 		TextMenu text = note.gameObject.AddComponent<TextMenu>();
 		note.manualMenu.down = new[] { Tag("shelf", 150, 0, "look") };
