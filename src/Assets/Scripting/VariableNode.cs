@@ -208,10 +208,7 @@ public abstract class VariableNode {
 						}
 						else {
 							// a minus that starts a statement or follows an operator begins a negative constant
-							strBuilder = string.Empty + first;
-							buildOn.RemoveAt(0);
-							onThis = WorkingOn.CONSTANT;
-							createString = true;
+							goto default;
 						}
 						break;
 					case '+':
