@@ -95,7 +95,7 @@ public class CursorCollider : InputHandler
 		}
 
 		if (inputEvent.HasFlag(InputFlag.MOVE)) {
-			var tmp = false;
+			var overCollider = false;
 			foreach (var collider in Colliders) {
 				if (RectFromCollider(collider).Contains(inputEvent.mousePosition)) {
 					if (!mouseIsOver) {
@@ -106,13 +106,13 @@ public class CursorCollider : InputHandler
 							OnMouseOver(gameObject);
 						}
 					}
-					tmp = true;
+					overCollider = true;
 					return;
 				}
 
 			}
 
-			if (!tmp) {
+			if (!overCollider) {
 				if (mouseIsOver) {
 					mouseIsOver = false;
 					if (OnMouseExit != null) {

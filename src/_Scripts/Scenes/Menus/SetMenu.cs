@@ -347,10 +347,10 @@ public class SetMenu : Menu {
 			}
 			// manual overrides
 			SetTag itemTag = item.item.GetComponent<SetTag>();
-			foreach (SetTag manualRight in itemTag.manualMenu.up) {
-				if (MenuItemFromTag(manualRight) != null ||
+			foreach (SetTag manualUp in itemTag.manualMenu.up) {
+				if (MenuItemFromTag(manualUp) != null ||
 					itemTag.manualMenu.noLinkIfBlank) {
-					SetMenuItem smi = MenuItemFromTag(manualRight);
+					SetMenuItem smi = MenuItemFromTag(manualUp);
 					if (smi != null ||
 						itemTag.manualMenu.noLinkIfBlank) {
 						item.up = smi;
@@ -360,10 +360,10 @@ public class SetMenu : Menu {
 					}
 				}
 			}
-			foreach (SetTag manualRight in itemTag.manualMenu.down) {
-				if (MenuItemFromTag(manualRight) != null ||
+			foreach (SetTag manualDown in itemTag.manualMenu.down) {
+				if (MenuItemFromTag(manualDown) != null ||
 					itemTag.manualMenu.noLinkIfBlank) {
-					SetMenuItem smi = MenuItemFromTag(manualRight);
+					SetMenuItem smi = MenuItemFromTag(manualDown);
 					if (smi != null ||
 						itemTag.manualMenu.noLinkIfBlank) {
 						item.down = smi;
@@ -373,10 +373,10 @@ public class SetMenu : Menu {
 					}
 				}
 			}
-			foreach (SetTag manualRight in itemTag.manualMenu.left) {
-				if (MenuItemFromTag(manualRight) != null ||
+			foreach (SetTag manualLeft in itemTag.manualMenu.left) {
+				if (MenuItemFromTag(manualLeft) != null ||
 					itemTag.manualMenu.noLinkIfBlank) {
-					SetMenuItem smi = MenuItemFromTag(manualRight);
+					SetMenuItem smi = MenuItemFromTag(manualLeft);
 					if (smi != null ||
 						itemTag.manualMenu.noLinkIfBlank) {
 						item.left = smi;

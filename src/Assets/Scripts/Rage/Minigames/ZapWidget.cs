@@ -117,9 +117,9 @@ public class ZapWidget : SetMenu
 					if (selected.item == exitedObject && Enabled)
 					{ 
 						selected = null;
-						foreach (var hlteam in highlights)
+						foreach (var highlight in highlights)
 						{
-							hlteam.Clear();
+							highlight.Clear();
 						}
 						float min = float.MaxValue;
 						foreach (SetMenuItem sme in menuItems)
