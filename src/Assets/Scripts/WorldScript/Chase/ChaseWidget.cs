@@ -143,7 +143,7 @@ public class ChaseWidget : SetMenu
     {
 		Stoplight target = null;
 		Stoplight.DestinationState state;
-		var dir = currentLight.GetNextDirection(ref target, out state, string.Empty, null);
+		currentLight.GetNextDirection(ref target, out state, string.Empty, null);
 		if (state == Stoplight.DestinationState.TRAPPED && currentLight == startingLight) {
 			if (onWin != null) onWin();
 		}
@@ -328,7 +328,7 @@ public class ChaseWidget : SetMenu
 				Stoplight target = null;
 				Stoplight.DestinationState state;
 
-				var dir = currentLight.GetNextDirection(ref target, out state, string.Empty, null);
+				currentLight.GetNextDirection(ref target, out state, string.Empty, null);
 				if (state == Stoplight.DestinationState.TRAPPED && currentLight == startingLight) {
 					if (onWin != null) onWin();
 				}
@@ -354,9 +354,8 @@ public class ChaseWidget : SetMenu
 		mp.relative = false;
 		Stoplight sourceLight = currentLight;
 		Stoplight.DestinationState state;
-		Stoplight sourceLastLight = currentLight;
 		mp.point = currentLight.GetNextDirection(ref currentLight, out state, first ? firstDir : string.Empty, new Stoplight[] { startingLight, lastLight });
-		lastLight = sourceLastLight;
+		lastLight = sourceLight;
 
 		switch (state) {
 			case Stoplight.DestinationState.ESCAPE:
